@@ -441,6 +441,7 @@ public class BubbleBreakerBehaviour : MonoBehaviour
     IEnumerator GameOver()
     {
         Color scoreColor = Color.red;
+        gameOverTitle.text = i18n.GetText("GameOverTitle");
         // A record is stored only when the score is strictly higher, so a tie keeps the old record
         // and the red score colour. PlayerPrefs.Save writes it to storage at once.
         if (score > currentRecord)
