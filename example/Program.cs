@@ -99,7 +99,8 @@ public static class Program
                 screen.AppendLine(PathOf(c.transform) + ": " + shown);
             }
         }
-        if (Camera.main != null)
+        Camera camera = Camera.main;
+        if (camera != null)
         {
             for (int row = 15; row >= 0; row--)
             {
@@ -111,10 +112,6 @@ public static class Program
                 }
                 screen.AppendLine();
             }
-        }
-        Camera camera = Camera.main;
-        if (camera != null)
-        {
             Vector3 at = camera.transform.position;
             screen.AppendLine(Invariant($"camera: viewport {camera.rect.x:0.####} {camera.rect.y:0.####} {camera.rect.width:0.####} {camera.rect.height:0.####} at {at.x:0.##} {at.y:0.##} {at.z:0.##}"));
         }
