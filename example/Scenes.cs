@@ -23,6 +23,9 @@ public static class Scenes
         GameObject music = new GameObject("BackgroundMusic");
         music.AddComponent<AudioSource>().clip = new AudioClip { name = "music" };
         music.AddComponent<BackgroundMusic>();
+        // The menu comes before its canvas, as the game does, so only the combo boxes' execution
+        // order starts them first.
+        new GameObject("MainMenu").AddComponent<MainMenuBehaviour>();
 
         Transform canvas = new GameObject("Canvas").transform;
         Add<Text>(canvas, "PlayButtons/btn_play_classic/Text", "PlayButtons/btn_play_survival/Text");
@@ -39,8 +42,6 @@ public static class Scenes
         Transform scores = Add(canvas, "ScoresPanel/Table");
         Add<Text>(scores, "Header/Text", "Content/txt_normal_mode", "Content/txt_normal_easy", "Content/txt_normal_medium", "Content/txt_normal_hard",
             "Content/txt_survival_mode", "Content/txt_survival_easy", "Content/txt_survival_medium", "Content/txt_survival_hard", "Footer/btn_close/Text");
-
-        new GameObject("MainMenu").AddComponent<MainMenuBehaviour>();
     }
 
     static void Game()
@@ -48,6 +49,7 @@ public static class Scenes
         GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>();
         camera.AddComponent<CameraBehaviour>();
+        BubbleBreakerBehaviour game = new GameObject("Game").AddComponent<BubbleBreakerBehaviour>();
 
         Transform canvas = new GameObject("Canvas_Front").transform;
         Add<Text>(canvas, "Header/Score/txtScore", "Header/Record/txtRecord", "Header/txt_mode");
@@ -74,7 +76,6 @@ public static class Scenes
         bubble.AddComponent<BoxCollider>();
         new GameObject("sphere", bubble.transform).AddComponent<Renderer>();
         new GameObject("background", bubble.transform).SetActive(false);
-        BubbleBreakerBehaviour game = new GameObject("Game").AddComponent<BubbleBreakerBehaviour>();
         typeof(BubbleBreakerBehaviour).GetField("BubbleGameObject", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game, bubble);
     }
 

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
+// Starts before the menu and the game, whose own Start already sets the shown value.
+[DefaultExecutionOrder(-1)]
 public class LanguageComboBox : MonoBehaviour
 {
     public List<GameObject> HideObjects;

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -51,9 +52,13 @@ namespace UnityEngine
         }
 
         // One frame: Start where due, the UI's events, Update, coroutines, then a pending scene load.
+        // Behaviours run by their DefaultExecutionOrder, lower first, else in the order they came.
         public static void Frame(Action events = null)
         {
             frame++;
+            List<MonoBehaviour> ordered = behaviours.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ToList();
+            behaviours.Clear();
+            behaviours.AddRange(ordered);
             for (int i = 0; i < behaviours.Count; i++)
             {
                 MonoBehaviour b = behaviours[i];
@@ -94,6 +99,15 @@ namespace UnityEngine
                 routines.Add(new Routine { owner = owner, steps = steps, frame = frame });
             }
         }
+    }
+
+    // A script's place among the others in Start and Update; those without it are at 0.
+    [AttributeUsage(AttributeTargets.Class)]
+    public class DefaultExecutionOrder : Attribute
+    {
+        public DefaultExecutionOrder(int order) => this.order = order;
+
+        public int order { get; }
     }
 
     public static class Application
