@@ -612,16 +612,14 @@ public class BubbleBreakerBehaviour : MonoBehaviour
 
                 if (clone != null)
                 {
-                    GameObject go = clone;
-
                     // Set position scaled
                     Vector3 position = new Vector3(i * BUBBLE_SCALE, j * BUBBLE_SCALE, FLOOR_DISTANCE);
                     clone.transform.localPosition = position;
 
                     // Adjust objects scaled
                     BoxCollider bubbleCollider = clone.GetComponent<BoxCollider>();
-                    Transform spHoleSphere = go.transform.FindChild("sphere");
-                    Transform imgBackground = go.transform.FindChild("background");
+                    Transform spHoleSphere = clone.transform.FindChild("sphere");
+                    Transform imgBackground = clone.transform.FindChild("background");
 
                     bubbleCollider.size = new Vector3(0.64f, 0.64f, 0.64f);
                     imgBackground.transform.localScale = new Vector3(BUBBLE_SCALE, BUBBLE_SCALE, BUBBLE_SCALE);
