@@ -538,35 +538,35 @@ public class BubbleBreakerBehaviour : MonoBehaviour
         Material m = redMaterial;
 
         // 0, 1, 2, 3 -> by Level (Level 0 is 3 Colors, Level 1 is 4 Colors and so on...)
-        int level = UnityEngine.Random.Range(0, currentLevel + 3);
+        int colorIndex = UnityEngine.Random.Range(0, currentLevel + 3);
 
         // Colors selection
-        if (level == 0)
+        if (colorIndex == 0)
         {
             m = redMaterial;
             color = "red";
         }
-        else if (level == 1)
+        else if (colorIndex == 1)
         {
             m = greenMaterial;
             color = "green";
         }
-        else if (level == 2)
+        else if (colorIndex == 2)
         {
             m = blueMaterial;
             color = "blue";
         }
-        else if (level == 3)
+        else if (colorIndex == 3)
         {
             m = yellowMaterial;
             color = "yellow";
         }
-        else if (level == 4)
+        else if (colorIndex == 4)
         {
             m = purpleMaterial;
             color = "purple";
         }
-        else if (level == 5)
+        else if (colorIndex == 5)
         {
             m = orangeMaterial;
             color = "orange";
@@ -596,8 +596,8 @@ public class BubbleBreakerBehaviour : MonoBehaviour
         clone.name = column + "_" + row;
 
         // Assign material to the object (shown color)
-        Renderer cubeRenderer = spHoleSphere.GetComponent<Renderer>();
-        cubeRenderer.material = m;
+        Renderer sphereRenderer = spHoleSphere.GetComponent<Renderer>();
+        sphereRenderer.material = m;
     }
 
     void PaintBubbles()
