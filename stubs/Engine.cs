@@ -51,14 +51,18 @@ namespace UnityEngine
             Running = true;
         }
 
-        // One frame: Start where due, the UI's events, Update, coroutines, then a pending scene load.
         // Behaviours run by their DefaultExecutionOrder, lower first, else in the order they came.
+        internal static void Add(MonoBehaviour behaviour)
+        {
+            behaviours.Insert(behaviours.FindLastIndex(b => Order(b) <= Order(behaviour)) + 1, behaviour);
+        }
+
+        static int Order(MonoBehaviour b) => b.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
+
+        // One frame: Start where due, the UI's events, Update, coroutines, then a pending scene load.
         public static void Frame(Action events = null)
         {
             frame++;
-            List<MonoBehaviour> ordered = behaviours.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ToList();
-            behaviours.Clear();
-            behaviours.AddRange(ordered);
             for (int i = 0; i < behaviours.Count; i++)
             {
                 MonoBehaviour b = behaviours[i];

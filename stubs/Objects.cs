@@ -85,7 +85,7 @@ namespace UnityEngine
             components.Add(component);
             if (component is MonoBehaviour behaviour)
             {
-                EngineHost.behaviours.Add(behaviour);
+                EngineHost.Add(behaviour);
             }
             Wake();
             return component;
@@ -124,7 +124,7 @@ namespace UnityEngine
                 copy.components.Add(clone);
                 if (clone is MonoBehaviour behaviour)
                 {
-                    EngineHost.behaviours.Add(behaviour);
+                    EngineHost.Add(behaviour);
                 }
             }
             foreach (Transform child in transform.children)
